@@ -76,7 +76,7 @@ namespace JetBrains.Profiler.Windows.Info
 namespace JetBrains.Profiler.Windows.Options
 {
   public enum ControlKind { EmulateDevenv }
-  public enum CoreLogMask { None }
+  [Flags] public enum CoreLogMask { None = 0, All = ~0 }
 
   public class CoreOptions
   {

@@ -36,7 +36,7 @@ namespace Launcher.Tests
     [Fact]
     public void TimelineWithCoreLogsAndSamplingByDefault()
     {
-      Assert.Contains("Profiling type: Timeline\nCore log mask: None", Run("/app=/bin/true", "/profiling_type=timeline", "/enable_core_logs").Output);
+      Assert.Contains("Profiling type: Timeline\nCore log mask: All", Run("/app=/bin/true", "/profiling_type=timeline", "/enable_core_logs").Output);
       Assert.Contains("Profiling type: Sampling\nCore log mask: unset", Run("/app=/bin/true").Output);
     }
 

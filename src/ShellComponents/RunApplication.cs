@@ -45,8 +45,8 @@ namespace JetBrains.DotTraceLauncher.ShellComponents
         {
           var profileOptions = commandLine.Parse<ProfileOptions>();
 
-          // A null mask leaves core logging unset; with the flag on, the mask is None.
-          var coreLogMask = profileOptions.EnableCoreLogs ? (CoreLogMask?) None : null;
+          // A null mask leaves core logging unset; with the flag on, the mask takes every category.
+          var coreLogMask = profileOptions.EnableCoreLogs ? (CoreLogMask?) All : null;
 
           var profileConfiguration = new ProfileConfiguration
           {
